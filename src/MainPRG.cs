@@ -93,6 +93,7 @@ namespace AdvancedTennis
         bool human_swing_lost;
 
         internal int venue;
+        int next_venue;
         internal bool in_match;
         internal bool point_over;
         internal bool match_over;
@@ -294,7 +295,10 @@ namespace AdvancedTennis
                 if (now >= next_time)
                 {
                     if (match_over)
+                    {
+                        venue = next_venue;
                         ShowTitle();
+                    }
                     else
                         StartPoint();
                 }
@@ -524,10 +528,11 @@ namespace AdvancedTennis
                     match_over = true;
                     next_time = now + RESULT_PAUSE;
                     message = string.Format(Lang.Item(TXT_MATCH_WON), winner.name);
+                    next_venue = venue;
                     if (winner == human)
                     {
-                        venue = (venue + 1) % CourtDescriptions.name.Length;
-                        SaveTour();
+                        next_venue = (venue + 1) % CourtDescriptions.name.Length;
+                        SaveTour(next_venue);
                     }
                 }
             }
@@ -543,10 +548,10 @@ namespace AdvancedTennis
             return Path.Combine(container.Path, (string)Cx.storage_state_obj);
         }
 
-        void SaveTour()
+        void SaveTour(int venue_id)
         {
             StorageContainer container = Cx.storage_device.OpenContainer(SAVE_TITLE);
-            File.WriteAllBytes(SavePath(container), Cx.Crypto_Encrypt(TourRecord(venue)));
+            File.WriteAllBytes(SavePath(container), Cx.Crypto_Encrypt(TourRecord(venue_id)));
             container.Dispose();
         }
 

@@ -48,7 +48,8 @@ namespace AdvancedTennis.Tests
             TestHome = TestGame.NewHome();
             TestGame game = new TestGame(false);
             string save = Win(game);
-
+            Assert.Contains("Venue: Auckland, New Zealand", game.Frame());
+            game.Advance(5000);
             Assert.Equal(1, game.venue);
             byte[] saved = File.ReadAllBytes(save);
             Assert.Equal(16, saved.Length);
