@@ -105,7 +105,7 @@ namespace Microsoft.Xna.Framework.Media
 
     public static class MediaPlayer
     {
-        public static Song Song { get; private set; }
+        internal static Song Song { get; private set; }
         public static MediaState State { get; private set; }
         public static bool IsRepeating { get; set; }
         public static float Volume { get; set; } = 1;

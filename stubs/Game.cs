@@ -11,12 +11,10 @@ namespace Microsoft.Xna.Framework
 {
     public class GameTime
     {
-        public TimeSpan TotalGameTime { get; private set; }
         public TimeSpan ElapsedGameTime { get; private set; }
 
         public GameTime(TimeSpan totalGameTime, TimeSpan elapsedGameTime)
         {
-            TotalGameTime = totalGameTime;
             ElapsedGameTime = elapsedGameTime;
         }
     }

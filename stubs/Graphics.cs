@@ -49,7 +49,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class VertexStream
     {
-        public VertexBuffer Source { get; private set; }
+        internal VertexBuffer Source { get; private set; }
 
         public void SetSource(VertexBuffer vb, int offsetInBytes, int vertexStride)
         {
@@ -99,7 +99,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class VertexBuffer
     {
-        public Array Data { get; private set; }
+        internal Array Data { get; private set; }
 
         public VertexBuffer(GraphicsDevice device, int sizeInBytes, BufferUsage usage) { }
 
