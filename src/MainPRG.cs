@@ -85,7 +85,7 @@ namespace AdvancedTennis
         // bounces again at bounce2_time ms.
         double ball_x0, ball_y0, ball_h0, dir_x, dir_y, ball_speed, ball_range, ball_slope, ball_curve;
         double bounce_vz, after_speed, after_gravity;
-        long bounce1_time, bounce2_time;
+        internal long bounce1_time, bounce2_time;
         internal bool ball_in_play;
         int bounces;
         internal Player hitter;

@@ -262,7 +262,7 @@ namespace AdvancedTennis {
                            ipos_enemy_y = opponent.y - opponent.guard_position_y;
                            dist1 = Dist(opponent.x, ipos_enemy_y);
 
-                           dist2 = 1000 * dist1 / opponent.Agility();
+                           dist2 = Math.Max(1, 1000 * dist1 / opponent.Agility());
                            dist3 = Math.Min(100, (shot_t * 100) / dist2);
                            play_ratio = main_prg.blend(opponent.x, 0, dist3);
                            ipos_enemy_y =
@@ -354,8 +354,8 @@ namespace AdvancedTennis {
                                             : main_prg.forehand_timings[idx];
 
          answer_timing = main_prg.shot_start_time + shot_t;
-         exact_bx = main_prg.BallX(shot_t, idx < 6);
-         exact_by = main_prg.BallY(shot_t, idx < 6);
+         exact_bx = main_prg.BallX(shot_t, idx < MAX_DEFENSE_POSITIONS / 2);
+         exact_by = main_prg.BallY(shot_t, idx < MAX_DEFENSE_POSITIONS / 2);
          is_doing_backshot = isAnswerShotBackshot();
          exact_bx -= (shot_type == SHOT_SMASH)  ? 0
                      : is_doing_backshot ? -BACKFOREHAND_PLAYER_OFFSET

@@ -25,6 +25,22 @@ namespace AdvancedTennis.Tests
         }
 
         [Fact]
+        public void The_computer_answers_a_hitter_on_its_guard_spot_and_runs_to_the_ball_it_weighed()
+        {
+            TestGame game = new TestGame();
+            game.StartMatch();
+            game.human.x = 0;
+            game.HumanSwing(5);
+            Assert.NotEqual(0u, game.cpu.answer_shot);
+
+            game = TestGame.ComputerServing();
+            game.AwaitReturnableBall();
+            game.PressAt(200, 1);
+            long dt = game.cpu.answer_timing - game.shot_start_time;
+            Assert.Equal(game.BallY((int)dt, dt <= game.bounce1_time), game.cpu.end_y);
+        }
+
+        [Fact]
         public void An_out_ball_scores_for_the_receiver_and_a_second_bounce_for_the_hitter()
         {
             TestGame game = TestGame.ComputerServing();
