@@ -70,9 +70,10 @@ namespace AdvancedTennis
         }
 
         /// <summary>
-        /// The instance is stopped and disposed before the SoundEffect it was created from.
-        /// Afterwards the slot is null, and it must be loaded again before PlaySoundFX, SetVolumeFX
-        /// or isSoundPlaying are used on it.
+        /// The instance is stopped and disposed; the SoundEffect is let go but not disposed, as the
+        /// content manager owns it and hands it back on the next load. Afterwards the slot is
+        /// null, and it must be loaded again before PlaySoundFX, SetVolumeFX or isSoundPlaying
+        /// are used on it.
         /// </summary>
         public void FreeSoundFX(int id)
         {
@@ -84,19 +85,17 @@ namespace AdvancedTennis
             }
             if (buffer[id] != null)
             {
-                buffer[id].Dispose();
                 buffer[id] = null;
             }
         }
 
         public void FreeMusic(int id)
         {
-            // Stops whatever MediaPlayer is playing, even if it is a different slot, so the Song
-            // is not disposed while it is still in playback.
+            // Stops whatever MediaPlayer is playing, even if it is a different slot. The Song is
+            // not disposed: the content manager owns it and hands it back on the next load.
             MediaPlayer.Stop();
             if (musics[id] != null)
             {
-                musics[id].Dispose();
                 musics[id] = null;
             }
         }
@@ -106,11 +105,15 @@ namespace AdvancedTennis
         /// </summary>
         public void PlaySoundFX(int id, bool isLooping)
         {
-            // Stopping first makes Play restart the effect from its beginning. XNA also only
-            // allows IsLooped to change on an instance that is not playing.
+            // Stopping first makes Play restart the effect from its beginning. XNA fixes IsLooped
+            // once an instance has played, so a new flag takes a fresh instance at the same volume.
             StopSoundFX(id); // just to make sure it is stopped
             if (player[id].IsLooped != isLooping)
             {
+                float volume = player[id].Volume;
+                player[id].Dispose();
+                player[id] = buffer[id].CreateInstance();
+                player[id].Volume = volume;
                 player[id].IsLooped = isLooping;
             }
             player[id].Play();

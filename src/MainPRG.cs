@@ -52,8 +52,8 @@ namespace AdvancedTennis
         const int TEX_NET = 4, TEX_HUMAN = 5, TEX_CPU = 6, TEX_BALL = 7;
         const int MODEL_PLAYER = 0, MODEL_BALL = 1;
         const int VB_COURT = 0, VB_NET = 1;
-        const int SND_HIT = 0, SND_BOUNCE = 1, SND_POINT = 2;
-        const int MUSIC_TITLE = 0, MUSIC_MATCH = 1;
+        internal const int SND_HIT = 0, SND_BOUNCE = 1, SND_POINT = 2;
+        internal const int MUSIC_TITLE = 0, MUSIC_MATCH = 1;
         const uint OUTDOOR_COLOR = 0x6FA8DCFF, INDOOR_COLOR = 0x202030FF;
 
         // Language items.

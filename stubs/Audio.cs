@@ -35,12 +35,19 @@ namespace Microsoft.Xna.Framework.Audio
             return TimeSpan.Zero;
         }
 
+        bool disposed;
+
         public SoundEffectInstance CreateInstance()
         {
+            if (disposed)
+                throw new ObjectDisposedException(Name);
             return new SoundEffectInstance(this);
         }
 
-        public void Dispose() { }
+        public void Dispose()
+        {
+            disposed = true;
+        }
     }
 
     public class SoundEffectInstance : IDisposable
@@ -48,7 +55,21 @@ namespace Microsoft.Xna.Framework.Audio
         readonly SoundEffect effect;
         readonly Stopwatch played = new Stopwatch();
 
-        public bool IsLooped { get; set; }
+        bool looped;
+
+        // As in XNA, the loop flag is fixed once the instance has been played.
+        public bool IsLooped
+        {
+            get { return looped; }
+            set
+            {
+                if (played_once)
+                    throw new InvalidOperationException("IsLooped cannot change after Play.");
+                looped = value;
+            }
+        }
+
+        bool played_once;
         public bool IsDisposed { get; private set; }
         public float Volume { get; set; }
 
@@ -71,6 +92,7 @@ namespace Microsoft.Xna.Framework.Audio
         public void Play()
         {
             Console.WriteLine("[sound] " + effect.Name);
+            played_once = true;
             played.Restart();
         }
 
@@ -93,12 +115,17 @@ namespace Microsoft.Xna.Framework.Media
     {
         public string Name { get; private set; }
 
+        internal bool disposed;
+
         internal Song(string name)
         {
             Name = name;
         }
 
-        public void Dispose() { }
+        public void Dispose()
+        {
+            disposed = true;
+        }
     }
 
     public enum MediaState { Stopped, Playing, Paused }
@@ -112,6 +139,8 @@ namespace Microsoft.Xna.Framework.Media
 
         public static void Play(Song song)
         {
+            if (song.disposed)
+                throw new ObjectDisposedException(song.Name);
             Console.WriteLine("[music] " + song.Name);
             Song = song;
             State = MediaState.Playing;

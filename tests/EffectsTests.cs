@@ -31,6 +31,23 @@ namespace AdvancedTennis.Tests
         }
 
         [Fact]
+        public void A_freed_sound_and_song_load_and_play_again_and_a_played_sound_can_go_on_to_loop()
+        {
+            TestGame game = new TestGame();
+            game.Snd.PlaySoundFX(MainPRG.SND_HIT, false);
+            game.Snd.PlaySoundFX(MainPRG.SND_HIT, true);
+            Assert.True(game.Snd.isSoundPlaying(MainPRG.SND_HIT));
+
+            game.Snd.FreeSoundFX(MainPRG.SND_HIT);
+            game.Snd.FreeMusic(MainPRG.MUSIC_TITLE);
+            game.Snd.LoadSoundFX(MainPRG.SND_HIT, "sound/hit");
+            game.Snd.LoadMusic(MainPRG.MUSIC_TITLE, "music/title");
+            game.Snd.PlaySoundFX(MainPRG.SND_HIT, false);
+            game.Snd.PlayMusic(MainPRG.MUSIC_TITLE, true);
+            Assert.Equal(MediaState.Playing, MediaPlayer.State);
+        }
+
+        [Fact]
         public void A_hit_plays_its_sound_and_bursts_particles_that_are_gone_after_their_duration()
         {
             TestGame game = new TestGame();
