@@ -210,8 +210,10 @@ namespace AdvancedTennis
 
             if ((flag & DRAW_SPRITE_USE_CENTER_AS_REFERENCE) != 0)
             {
-                RefOrigin = new Vector2((float)source_x + (float)source_w / 2.0f,
-                    (float)source_y + (float)source_h / 2.0f);
+                // The origin counts from the drawn part's corner: the whole texture or the source.
+                RefOrigin = (source_x < 0)
+                    ? new Vector2((float)texture[id].Width / 2.0f, (float)texture[id].Height / 2.0f)
+                    : new Vector2((float)source_w / 2.0f, (float)source_h / 2.0f);
             }
             
             if (source_x < 0)
