@@ -52,11 +52,11 @@ namespace AdvancedTennis
         public const int DRAW_SPRITE_FLIP_VERTICAL = 2;
         public const int DRAW_SPRITE_USE_CENTER_AS_REFERENCE = 4;
 
-        public Microsoft.Xna.Framework.Vector3 default_light = new Microsoft.Xna.Framework.Vector3(0, 0, -1);
-        public Microsoft.Xna.Framework.Vector3 no_light = new Microsoft.Xna.Framework.Vector3(0, 0, 0);
+        public Vector3 default_light = new Vector3(0, 0, -1);
+        public Vector3 no_light = new Vector3(0, 0, 0);
 
-        public Microsoft.Xna.Framework.Matrix viewMatrix;
-        public Microsoft.Xna.Framework.Matrix projectionMatrix;
+        public Matrix viewMatrix;
+        public Matrix projectionMatrix;
         public VertexDeclaration texturedVertexDeclaration;
 
         private Model[] model = new Model[50];
@@ -65,7 +65,7 @@ namespace AdvancedTennis
 
         private byte[] crypto_keyA;
         private byte[] crypto_keyB;
-        public System.Text.ASCIIEncoding ascii_encoder = new System.Text.ASCIIEncoding();
+        public ASCIIEncoding ascii_encoder = new ASCIIEncoding();
 
         public Canv(MainPRG _main_prg)
         {
@@ -95,7 +95,7 @@ namespace AdvancedTennis
                 font[i] = main_prg.Content.Load<SpriteFont>("font0" + (i + 1));
             }
 
-            scaling_factor_2d = (float)graphics.GraphicsDevice.Viewport.Width / 1280.0f;
+            scaling_factor_2d = (float)graphics.GraphicsDevice.Viewport.Width / MaxX;
             spriteBatch_scalingmatrix = Matrix.CreateScale(scaling_factor_2d, scaling_factor_2d, 1.0f);
            
             texturedVertexDeclaration = new VertexDeclaration(device, VertexPositionTexture.VertexElements);
@@ -212,8 +212,8 @@ namespace AdvancedTennis
             {
                 // The origin counts from the drawn part's corner: the whole texture or the source.
                 RefOrigin = (source_x < 0)
-                    ? new Vector2((float)texture[id].Width / 2.0f, (float)texture[id].Height / 2.0f)
-                    : new Vector2((float)source_w / 2.0f, (float)source_h / 2.0f);
+                    ? new Vector2(texture[id].Width / 2.0f, texture[id].Height / 2.0f)
+                    : new Vector2(source_w / 2.0f, source_h / 2.0f);
             }
             
             if (source_x < 0)
@@ -332,15 +332,14 @@ namespace AdvancedTennis
         private VertexBuffer CreateXYRectVertexBuffer(int x1, int y1, int x2, int y2, int z)
         {
             VertexBuffer vb;
-            List<VertexPositionTexture> vListTez;
-            vListTez = new List<VertexPositionTexture>();
-            vListTez.Add(new VertexPositionTexture(new Vector3(x1, y1, z), new Vector2(0f, 0f)));
-            vListTez.Add(new VertexPositionTexture(new Vector3(x1, y2, z), new Vector2(0f, 1f)));
-            vListTez.Add(new VertexPositionTexture(new Vector3(x2, y1, z), new Vector2(1f, 0f)));
-            vListTez.Add(new VertexPositionTexture(new Vector3(x2, y2, z), new Vector2(1f, 1f)));
+            List<VertexPositionTexture> vertices = new List<VertexPositionTexture>();
+            vertices.Add(new VertexPositionTexture(new Vector3(x1, y1, z), new Vector2(0f, 0f)));
+            vertices.Add(new VertexPositionTexture(new Vector3(x1, y2, z), new Vector2(0f, 1f)));
+            vertices.Add(new VertexPositionTexture(new Vector3(x2, y1, z), new Vector2(1f, 0f)));
+            vertices.Add(new VertexPositionTexture(new Vector3(x2, y2, z), new Vector2(1f, 1f)));
 
-            vb = new VertexBuffer(device, vListTez.Count * VertexPositionTexture.SizeInBytes, BufferUsage.WriteOnly);
-            vb.SetData(vListTez.ToArray());
+            vb = new VertexBuffer(device, vertices.Count * VertexPositionTexture.SizeInBytes, BufferUsage.WriteOnly);
+            vb.SetData(vertices.ToArray());
             return vb;
         }
 
@@ -353,16 +352,15 @@ namespace AdvancedTennis
             float u1, float v1, float u2, float v2)
         {
             VertexBuffer vb;
-            List<VertexPositionTexture> vListTez;
-            vListTez = new List<VertexPositionTexture>();
-            vListTez.Add(new VertexPositionTexture(new Vector3(x1, y, z1), new Vector2(u1, v1)));
-            vListTez.Add(new VertexPositionTexture(new Vector3(x1, y, z2), new Vector2(u1, v2)));
-            vListTez.Add(new VertexPositionTexture(new Vector3(x2, y, z1), new Vector2(u2, v1)));
-            vListTez.Add(new VertexPositionTexture(new Vector3(x2, y, z2), new Vector2(u2, v2)));
+            List<VertexPositionTexture> vertices = new List<VertexPositionTexture>();
+            vertices.Add(new VertexPositionTexture(new Vector3(x1, y, z1), new Vector2(u1, v1)));
+            vertices.Add(new VertexPositionTexture(new Vector3(x1, y, z2), new Vector2(u1, v2)));
+            vertices.Add(new VertexPositionTexture(new Vector3(x2, y, z1), new Vector2(u2, v1)));
+            vertices.Add(new VertexPositionTexture(new Vector3(x2, y, z2), new Vector2(u2, v2)));
 
-            vb = new VertexBuffer(device, vListTez.Count * VertexPositionTexture.SizeInBytes, BufferUsage.WriteOnly);
+            vb = new VertexBuffer(device, vertices.Count * VertexPositionTexture.SizeInBytes, BufferUsage.WriteOnly);
 
-            vb.SetData(vListTez.ToArray());
+            vb.SetData(vertices.ToArray());
             return vb;
         }
         public void CreateXZRectVertexBuffer(int id, float x1, float z1, float x2, float z2, float y,
@@ -379,7 +377,6 @@ namespace AdvancedTennis
         }
 
         public void SetRandSeed(int seed) {
-            rand = null;
             rand = new Random(seed);
         }
 
@@ -479,20 +476,20 @@ public int Sqrt(long i) {
     return (int) s;
 }
 public int Cos(int angle) {
-	if (angle >= MaxYH || angle < 0) {
+	if (angle >= 360 || angle < 0) {
 		//Shouldn't happen..
 		return 0;
 	}
 	return (int) (System.Math.Cos(MathHelper.ToRadians(angle)) * 100);
 }
 public int Sin(int angle) {
-	if (angle >= MaxYH || angle < 0) {
+	if (angle >= 360 || angle < 0) {
 		//Shouldn't happen...
 		return 0;
 	}
 	angle -= 90;
 	if (angle < 0) {
-		angle += MaxYH;
+		angle += 360;
 	}
 	return Cos(angle);
 }
@@ -522,7 +519,7 @@ public int Sin(int angle) {
         {
             for (int i, j = 0; j <= 8; j += 8)
             {
-                for (i = 0+j; i < 8+j; i++)
+                for (i = j; i < j + 8; i++)
                 {
                     for (int k = 0; k < i; k++)
                     {
@@ -544,21 +541,18 @@ public int Sin(int angle) {
         {
             byte[] inter = XORArrays(text_bytes, crypto_keyA);
             SwapBits(inter);
-            byte[] output = XORArrays(inter, crypto_keyB);
-            return output;
+            return XORArrays(inter, crypto_keyB);
         }
         public byte[] Crypto_Encrypt(string PlainText)
         {
-            byte[] v = ascii_encoder.GetBytes(PlainText);
-            return Crypto_Encrypt(v);
+            return Crypto_Encrypt(ascii_encoder.GetBytes(PlainText));
         }
         public string Crypto_Decrypt(byte[] CypherText)
         {
             byte[] inter = XORArrays(CypherText, crypto_keyB);
             SwapBits(inter);
             byte[] output = XORArrays(inter, crypto_keyA);
-            string PlainText = ascii_encoder.GetString(output, 0, 16);
-            return PlainText;
+            return ascii_encoder.GetString(output, 0, 16);
         }
        
     }
