@@ -283,31 +283,31 @@ namespace AdvancedTennis {
             }
          }
 
-         if ((best_shot & 983040) == 0) {
-            best_shot &= 1048575;
+         if ((best_shot & 0xF0000) == 0) {
+            best_shot &= 0xFFFFF;
          }
 
          return ((uint)best_shot);
       }
 
       private bool isAnswerShotBackshot() {
-         return ((answer_shot & 15728640u) >> 20) == 0u;
+         return ((answer_shot & 0xF00000u) >> 20) == 0u;
       }
 
       public uint GetAnswerShotType() {
-         return (answer_shot & 983040u) >> 16;
+         return (answer_shot & 0xF0000u) >> 16;
       }
 
       public uint GetAnswerShotSector() {
-         return (answer_shot & 65280u) >> 8;
+         return (answer_shot & 0xFF00u) >> 8;
       }
 
       public void SetAnswerShotSector(int sector) {
-         answer_shot = (answer_shot & 4294902015u) | ((uint)(sector << 8));
+         answer_shot = (answer_shot & 0xFFFF00FFu) | ((uint)(sector << 8));
       }
 
       private uint GetAnswerShotIDX() {
-         return answer_shot & 255u;
+         return answer_shot & 0xFFu;
       }
 
       public int GetShotAngle(int shot_quality, int shot_type) {
@@ -338,11 +338,11 @@ namespace AdvancedTennis {
          answer_shot = PrecomputeDefense_FindBestShot();
 
          if (this == main_prg.human) {
-            answer_shot &= 4294902015u;
+            answer_shot &= 0xFFFF00FFu;
          }
 
          if (cpu_should_try_points || main_prg.is_ball_going_out) {
-            answer_shot &= 15794175u;
+            answer_shot &= 0xF0FFFFu;
          }
 
          // NOTE: shot_type: 1 = forehand | 2 = lob | 3 = smash
@@ -448,7 +448,7 @@ namespace AdvancedTennis {
       * 17th, 18th and 19th bits hold the combo type.
       */
       public int GetPerfectStreak() {
-         return combo & 65535;
+         return combo & 0xFFFF;
       }
 
       public void SetCombo(int combo_type) {
