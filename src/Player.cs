@@ -149,23 +149,23 @@ namespace AdvancedTennis {
       // Estimate how hard it will be for the enemy to answer the shot.
       private int EnemyCatchBallHeuristic(int pl_x, int pl_y, int en_x, int en_y,
                                           int shot_type, int shot_sector) {
-         int iball_pos_x, iball_pos_y, to_angle, from_pl_x, from_dirn_x;
+         int iball_pos_x, iball_pos_y, to_angle, enemy_ball_dist, player_ball_dist;
 
          iball_pos_x = main_prg.SectorToX(shot_sector);
          iball_pos_y = -playing_side * main_prg.SectorToY(shot_sector);
          to_angle =
              Math.Abs(Cx.aTan(en_x - pl_x, en_y - pl_y) -
                       Cx.aTan(iball_pos_x - pl_x, iball_pos_y - pl_y));
-         from_pl_x = FastDist(en_x - iball_pos_x, en_y - iball_pos_y);
-         from_dirn_x = FastDist(pl_x - iball_pos_x, pl_y - iball_pos_y);
+         enemy_ball_dist = FastDist(en_x - iball_pos_x, en_y - iball_pos_y);
+         player_ball_dist = FastDist(pl_x - iball_pos_x, pl_y - iball_pos_y);
 
          if (shot_type == SHOT_LOB) {
-            return to_angle * 100 + from_pl_x * from_pl_x / 1000 +
+            return to_angle * 100 + enemy_ball_dist * enemy_ball_dist / 1000 +
                                 (3900 - Math.Abs(en_y)) * 2 -
-                                from_dirn_x * (100 - Control()) / 100 +
+                                player_ball_dist * (100 - Control()) / 100 +
                                 ((Math.Abs(en_y) < 1000) ? 10000 : 0);
          } else {
-            return to_angle * BACKFOREHAND_PLAYER_OFFSET + from_pl_x * 3 +
+            return to_angle * 300 + enemy_ball_dist * 3 +
                                 ((shot_type == SHOT_SMASH) ? 30000 : 0) +
                                 Math.Abs(iball_pos_y) * 4 *
                                     (200 - Control()) / 100;
@@ -173,7 +173,7 @@ namespace AdvancedTennis {
       }
 
       private uint PrecomputeDefense_FindBestShot() {
-         int a = 0;
+         int shot = 0;
          int delta_score, best_shot = 0, best_score = 0;
          int backshot_check;
 
@@ -197,9 +197,9 @@ namespace AdvancedTennis {
                      int t, shot_t;
                      int catch_time, time_precision;
                      int exact_bx, exact_by;
-                     int dist1, dist2, dist3;
+                     int guard_dist, guard_time, guard_percent;
                      int ipos_enemy_y;
-                     int play_ratio;
+                     int ipos_enemy_x;
                      int shot_offset;
 
                      t = best_defense_positions[step];
@@ -226,15 +226,15 @@ namespace AdvancedTennis {
                         catch_time = CatchBallTime(shot_t, shot_offset,
                                                    is_before_bounce);
                         time_precision = 0;
-                        a = t;
+                        shot = t;
                         // |=  makes sense OR'ing the bits
-                        a |= shot_sector << 8;
+                        shot |= shot_sector << 8;
                         if (catch_time > 0) {
-                           a |= shot_type << 16;
+                           shot |= shot_type << 16;
                         }
 
                         if (shot_offset > 0) {
-                           a |= ((1 << 4) - 1) << 20;
+                           shot |= ((1 << 4) - 1) << 20;
                         }
 
                         if (catch_time > 0 && step < 3) {
@@ -260,22 +260,22 @@ namespace AdvancedTennis {
                            delta_score += 20000 - time_precision;
 
                            ipos_enemy_y = opponent.y - opponent.guard_position_y;
-                           dist1 = Dist(opponent.x, ipos_enemy_y);
+                           guard_dist = Dist(opponent.x, ipos_enemy_y);
 
-                           dist2 = Math.Max(1, 1000 * dist1 / opponent.Agility());
-                           dist3 = Math.Min(100, (shot_t * 100) / dist2);
-                           play_ratio = main_prg.blend(opponent.x, 0, dist3);
+                           guard_time = Math.Max(1, 1000 * guard_dist / opponent.Agility());
+                           guard_percent = Math.Min(100, (shot_t * 100) / guard_time);
+                           ipos_enemy_x = main_prg.blend(opponent.x, 0, guard_percent);
                            ipos_enemy_y =
-                               main_prg.blend(opponent.y, opponent.guard_position_y, dist3);
+                               main_prg.blend(opponent.y, opponent.guard_position_y, guard_percent);
 
                            delta_score += EnemyCatchBallHeuristic(
-                               exact_bx, exact_by, play_ratio, ipos_enemy_y,
+                               exact_bx, exact_by, ipos_enemy_x, ipos_enemy_y,
                                shot_type, shot_sector);
                         }
                      }
 
                      if (delta_score > best_score) {
-                        best_shot = a;
+                        best_shot = shot;
                         best_score = delta_score;
                      }
                   }
