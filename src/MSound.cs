@@ -83,10 +83,7 @@ namespace AdvancedTennis
                 player[id].Dispose();
                 player[id] = null;
             }
-            if (buffer[id] != null)
-            {
-                buffer[id] = null;
-            }
+            buffer[id] = null;
         }
 
         public void FreeMusic(int id)
@@ -94,10 +91,7 @@ namespace AdvancedTennis
             // Stops whatever MediaPlayer is playing, even if it is a different slot. The Song is
             // not disposed: the content manager owns it and hands it back on the next load.
             MediaPlayer.Stop();
-            if (musics[id] != null)
-            {
-                musics[id] = null;
-            }
+            musics[id] = null;
         }
 
         /// <summary>
